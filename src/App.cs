@@ -22,6 +22,15 @@ public class App : System.Windows.Application
     private Mutex? singleInstanceMutex;
     private CancellationTokenSource? pipeCts;
 
+    /// <summary>
+    /// Entry point: creates the application and runs it; OnStartup reads the launch arguments.
+    /// </summary>
+    [STAThread]
+    public static void Main()
+    {
+        new App().Run();
+    }
+
     protected override void OnStartup(StartupEventArgs e)
     {
         bool isFirstInstance;

@@ -17,8 +17,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using AFMDataClient;
-using AFMDataClient.Core;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Collections.Concurrent;
