@@ -60,7 +60,7 @@ public class AlbionPacketSnifferTests
         using var server = new FakeIngestServer();
         var log = new ConcurrentQueue<string>();
         var uploaded = new ConcurrentQueue<(int, string, string)>();
-        var sniffer = StartSniffer(server, log);
+        using var sniffer = StartSniffer(server, log);
         sniffer.OnOrdersUploaded += (count, city, item) => uploaded.Enqueue((count, city, item));
 
         Send(Response((byte)2, 8, "0301"),
@@ -83,7 +83,6 @@ public class AlbionPacketSnifferTests
         sniffer.Stop();
         Assert.False(sniffer.IsRunning);
         Assert.Equal(0, sniffer.ActiveDeviceCount);
-        sniffer.Dispose();
     }
 
     [Fact]
