@@ -178,6 +178,10 @@ public class AlbionPacketSniffer : IDisposable
                 }
                 catch (Exception ex)
                 {
+                    // A failed adapter loses its handler and is closed again, so it is not left
+                    // open outside the list and a later Start attaches the handler only once.
+                    dev.OnPacketArrival -= Device_OnPacketArrival;
+                    try { dev.Close(); } catch { }
                     OnLog?.Invoke($"[Npcap] Aygıt açılamadı ({dev.Name}): {ex.Message}");
                 }
             }

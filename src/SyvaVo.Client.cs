@@ -478,8 +478,9 @@ namespace DravoMex
         }
 
         /// <summary>
-        /// At startup any outcome other than Success clears the saved token and starts a fresh
-        /// pairing, including a network failure. Only the heartbeat tolerates transient errors.
+        /// At startup a revoked token clears the saved one and starts a fresh pairing. A network
+        /// failure keeps the token and checks it again every 4 seconds, as the heartbeat does,
+        /// until the server answers or a disconnect replaces the token.
         /// </summary>
         private async Task CheckExistingSessionAsync()
         {
@@ -487,7 +488,15 @@ namespace DravoMex
             if (!string.IsNullOrEmpty(currentDeviceToken))
             {
                 FooterStatusText.Text = "Token doğrulanıyor...";
-                var user = await ValidateTokenAsync(currentDeviceToken);
+                string token = currentDeviceToken;
+                var outcome = await ValidateTokenWithStatusAsync(token);
+                while (outcome.Status == ValidationStatus.TransientError && token == currentDeviceToken)
+                {
+                    await Task.Delay(4000);
+                    outcome = await ValidateTokenWithStatusAsync(token);
+                }
+                if (token != currentDeviceToken) return;
+                var user = outcome.User;
                 if (user != null)
                 {
                     currentUser = user;
@@ -511,6 +520,7 @@ namespace DravoMex
             // only the newest code is polled.
             pollingCts?.Cancel();
             pollingCts = new CancellationTokenSource();
+            var ct = pollingCts.Token;
             ShowUnpairedState("Yeni kod alınıyor...");
 
             try
@@ -522,7 +532,8 @@ namespace DravoMex
                 var response = await http.PostAsync($"{DefaultServer}/api/app/device/code", content, pollingCts.Token);
 
                 // A non-2xx reply or success:false falls through to the failure text below. Any
-                // exception, including cancellation, shows its message in the status line.
+                // exception, including cancellation, shows its message in the status line. Both
+                // end in the retry below.
                 if (response.IsSuccessStatusCode)
                 {
                     var json = await response.Content.ReadAsStringAsync();
@@ -550,13 +561,18 @@ namespace DravoMex
             {
                 PairingStatusText.Text = "❌ Bağlantı hatası: " + ex.Message;
             }
+
+            // A failed request is tried again after 5 seconds, unless a newer flow or ExitApp has
+            // cancelled this one by then.
+            try { await Task.Delay(5000, ct); } catch (TaskCanceledException) { return; }
+            _ = StartNewPairingFlowAsync();
         }
 
         /// <summary>
         /// Loops until cancelled, waiting 2 seconds before each check, so the first check comes 2
         /// seconds after the code appears. A paired status stores the token and switches to paired
-        /// mode, and an expired status requests a new code. Any other status, a non-2xx reply or a
-        /// non-cancellation exception just waits for the next round.
+        /// mode, and an expired status requests a new code. Any other status, a non-2xx reply or any
+        /// other exception, a request timeout included, just waits for the next round.
         /// </summary>
         private async Task PollPairingStatusAsync(string code, CancellationToken ct)
         {
@@ -610,7 +626,7 @@ namespace DravoMex
                         }
                     }
                 }
-                catch (TaskCanceledException) { break; }
+                catch (TaskCanceledException) when (ct.IsCancellationRequested) { break; }
                 catch (Exception) { }
             }
         }
