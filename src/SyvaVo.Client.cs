@@ -143,7 +143,7 @@ namespace DravoMex
             {
                 // The total is re-read from the sniffer's UploadedOrders rather than summed from
                 // batchCount. Repeated events therefore never count a batch twice.
-                sentPrices = (long)(packetSniffer?.UploadedOrders ?? 0);
+                sentPrices = packetSniffer?.UploadedOrders ?? 0;
                 Dispatcher.Invoke(() =>
                 {
                     PricesCountText.Text = sentPrices.ToString("N0");
