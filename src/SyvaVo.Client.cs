@@ -324,7 +324,7 @@ namespace DravoMex
         {
             try
             {
-                using var req = new HttpRequestMessage(HttpMethod.Post, "https://syvavo.example/api/market/ingest");
+                using var req = new HttpRequestMessage(HttpMethod.Post, $"{DefaultServer}/api/market/ingest");
                 // With no token the payload is still posted, just without an Authorization header.
                 if (!string.IsNullOrEmpty(currentDeviceToken))
                 {
